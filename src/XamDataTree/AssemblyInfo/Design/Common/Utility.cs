@@ -121,6 +121,7 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
                     {
                         requestStream.Write(encodedbyteArray, 0, encodedbyteArray.Length);
                     }
+                    webRequest.GetResponse().Close();
                 }
                 if (bLogging)
                 {
