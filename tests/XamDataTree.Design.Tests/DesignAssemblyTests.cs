@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -9,6 +10,11 @@ using System.Threading;
 using Infragistics.Controls.Menus;
 using Infragistics.Controls.Menus.XamDataTreeDesign;
 using Microsoft.Win32;
+using Microsoft.Windows.Design;
+using Microsoft.Windows.Design.Features;
+using Microsoft.Windows.Design.Interaction;
+using Microsoft.Windows.Design.Metadata;
+using Microsoft.Windows.Design.Model;
 using TelemetryCollector;
 using Xunit;
 
@@ -66,6 +72,70 @@ public class DesignAssemblyTests : IDisposable
         Utility.SendWebRequest(new RequestData(Who, "Test report"));
 
         Assert.Contains("System.Net.WebException", WaitForLog(log => log.Contains("WebException")));
+    }
+
+    [Fact]
+    public void StartGivesFeaturesAndCategoryReportedOncePerControl()
+    {
+        AttributeTable table = Table();
+        Assert.Equal(new[] { typeof(TelemetryDefaultInitializer), typeof(TelemetryDesignModeValueProvider) }, table.GetCustomAttributes(typeof(XamDataTree)).OfType<FeatureAttribute>().Select(feature => feature.FeatureProviderType));
+
+        foreach (AttributeTable each in new[] { table, Table() })
+        {
+            Assert.Equal("XamDataTree", each.GetCustomAttributes(typeof(XamDataTree), "ItemsSource").OfType<CategoryAttribute>().Single().Category);
+        }
+        Assert.Equal(new[] { "Properties XamDataTree" }, Whats(Received(1)));
+    }
+
+    [Fact]
+    public void ControlCreationIsReportedOncePerInstance()
+    {
+        DefaultInitializer initializer = Feature<DefaultInitializer>();
+        ModelItem item = NewItem();
+        initializer.InitializeDefaults(item, new EditingContext());
+        initializer.InitializeDefaults(item, new EditingContext());
+        initializer.InitializeDefaults(NewItem(), new EditingContext());
+
+        Assert.Equal(new[] { "Creating Control XamDataTree", "Creating Control XamDataTree" }, Whats(Received(2)));
+    }
+
+    [Fact]
+    public void DesignModeValueIsReportedOncePerControlType()
+    {
+        DesignModeValueProvider provider = Feature<DesignModeValueProvider>();
+        PropertyIdentifier flowDirection = provider.Properties.Single();
+        Assert.Equal("http://schemas.microsoft.com/winfx/2006/xaml/presentation", flowDirection.DeclaringTypeIdentifier.XmlNamespace);
+        Assert.Equal("FrameworkElement", flowDirection.DeclaringTypeIdentifier.Name);
+        Assert.Equal("FlowDirection", flowDirection.Name);
+
+        object value = new object();
+        Assert.Same(value, provider.TranslatePropertyValue(NewItem(), flowDirection, value));
+        provider.TranslatePropertyValue(NewItem(), flowDirection, value);
+
+        Assert.Equal(new[] { "DesignModeValue XamDataTree" }, Whats(Received(1)));
+    }
+
+    // The designer's way in: the provider that the assembly's ProvideMetadata names, and its table.
+    private static AttributeTable Table()
+    {
+        ProvideMetadataAttribute provide = (ProvideMetadataAttribute)typeof(Utility).Assembly.GetCustomAttributes(typeof(ProvideMetadataAttribute), false).Single();
+        return ((IProvideAttributeTable)Activator.CreateInstance(provide.MetadataProviderType, true)).AttributeTable;
+    }
+
+    private static T Feature<T>()
+    {
+        Type provider = Table().GetCustomAttributes(typeof(XamDataTree)).OfType<FeatureAttribute>().Single(feature => typeof(T).IsAssignableFrom(feature.FeatureProviderType)).FeatureProviderType;
+        return (T)Activator.CreateInstance(provider);
+    }
+
+    private static ModelItem NewItem()
+    {
+        return new ModelItem(typeof(XamDataTree), new ViewItem(new XamDataTree()));
+    }
+
+    private static string[] Whats(Report[] reports)
+    {
+        return reports.Select(report => Regex.Match(report.Body, "\"What\":\"([^\"]*)\"").Groups[1].Value).ToArray();
     }
 
     // Waits for the reports that were sent, as many as the log ends, and a little more for any that should not have been.
