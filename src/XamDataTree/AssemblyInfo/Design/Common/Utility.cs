@@ -61,6 +61,7 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
 
             try
             {
+                lock (Utility._object)
                 using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Infragistics\Feedback"))
                 {
                     if (key != null)
