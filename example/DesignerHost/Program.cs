@@ -23,7 +23,7 @@ namespace DesignerHost
             AttributeTable table = ((IProvideAttributeTable)Activator.CreateInstance(provide.MetadataProviderType, true)).AttributeTable;
 
             Type control = typeof(XamDataTree);
-            ModelItem item = new ModelItem(control, new ViewItem(new XamDataTree()));
+            ModelItem item = new PlacedItem(control, new PlacedView(new XamDataTree()));
             EditingContext context = new EditingContext();
 
             foreach (FeatureAttribute feature in table.GetCustomAttributes(control).OfType<FeatureAttribute>())
@@ -55,6 +55,29 @@ namespace DesignerHost
 
             Console.WriteLine("Press Enter to close the designer.");
             Console.ReadLine();
+        }
+
+        // The designer's own items: ModelItem and ViewItem are abstract, and the designer makes them.
+        private sealed class PlacedItem : ModelItem
+        {
+            public PlacedItem(Type itemType, ViewItem view)
+            {
+                ItemType = itemType;
+                View = view;
+            }
+
+            public override Type ItemType { get; }
+            public override ViewItem View { get; }
+        }
+
+        private sealed class PlacedView : ViewItem
+        {
+            public PlacedView(object platformObject)
+            {
+                PlatformObject = platformObject;
+            }
+
+            public override object PlatformObject { get; }
         }
     }
 }

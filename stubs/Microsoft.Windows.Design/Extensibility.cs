@@ -34,14 +34,9 @@ namespace Microsoft.Windows.Design.Features
 
 namespace Microsoft.Windows.Design.Interaction
 {
-    public class ViewItem
+    public abstract class ViewItem
     {
-        public ViewItem(object platformObject)
-        {
-            PlatformObject = platformObject;
-        }
-
-        public object PlatformObject { get; private set; }
+        public abstract object PlatformObject { get; }
     }
 }
 
@@ -127,16 +122,10 @@ namespace Microsoft.Windows.Design.Metadata
 
 namespace Microsoft.Windows.Design.Model
 {
-    public class ModelItem
+    public abstract class ModelItem
     {
-        public ModelItem(Type itemType, ViewItem view)
-        {
-            ItemType = itemType;
-            View = view;
-        }
-
-        public Type ItemType { get; private set; }
-        public ViewItem View { get; private set; }
+        public abstract Type ItemType { get; }
+        public abstract ViewItem View { get; }
     }
 
     public abstract class DefaultInitializer

@@ -130,7 +130,29 @@ public class DesignAssemblyTests : IDisposable
 
     private static ModelItem NewItem()
     {
-        return new ModelItem(typeof(XamDataTree), new ViewItem(new XamDataTree()));
+        return new PlacedItem(new PlacedView(new XamDataTree()));
+    }
+
+    // The designer's own items, as it makes them for a XamDataTree placed on the design surface.
+    private sealed class PlacedItem : ModelItem
+    {
+        public PlacedItem(ViewItem view)
+        {
+            View = view;
+        }
+
+        public override Type ItemType { get { return typeof(XamDataTree); } }
+        public override ViewItem View { get; }
+    }
+
+    private sealed class PlacedView : ViewItem
+    {
+        public PlacedView(object platformObject)
+        {
+            PlatformObject = platformObject;
+        }
+
+        public override object PlatformObject { get; }
     }
 
     private static string[] Whats(Report[] reports)

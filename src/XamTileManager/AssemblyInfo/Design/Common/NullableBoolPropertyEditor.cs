@@ -41,10 +41,11 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            PropertyValue PV = _owner.DataContext as PropertyValue;
+            CheckBox owner = (CheckBox)sender;
+            PropertyValue PV = owner.DataContext as PropertyValue;
             if (PV != null)
             {
-                bool? isChecked = _owner.IsChecked;
+                bool? isChecked = owner.IsChecked;
                 if (isChecked == null)
                 {
                     PV.Value = null;

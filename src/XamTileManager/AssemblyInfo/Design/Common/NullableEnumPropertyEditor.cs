@@ -66,14 +66,15 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
 
         private void EditorSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            PropertyValue PV = _owner.DataContext as PropertyValue;
+            ComboBox owner = (ComboBox)sender;
+            PropertyValue PV = owner.DataContext as PropertyValue;
             if (PV != null)
             {
-                String str = (String)_owner.SelectedItem;
+                String str = (String)owner.SelectedItem;
                 if (str == "(Null)")
                     PV.Value = null;
                 else
-                    PV.Value = System.Enum.Parse(_enumType, str);
+                    PV.Value = System.Enum.Parse(PV.ParentProperty.PropertyType.GetGenericArguments()[0], str);
             }
         }
 
