@@ -38,8 +38,8 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
             }
             else
             {
-                TypeIdentifier framworkElement = new TypeIdentifier("http://schemas.microsoft.com/winfx/2006/xaml/presentation", "FrameworkElement");
-                this.Properties.Add(framworkElement, "FlowDirection");
+                TypeIdentifier frameworkElement = new TypeIdentifier("http://schemas.microsoft.com/winfx/2006/xaml/presentation", "FrameworkElement");
+                this.Properties.Add(frameworkElement, "FlowDirection");
             }
         }
 

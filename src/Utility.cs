@@ -21,7 +21,7 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
 
     internal static class Utility
     {
-        private static readonly object _object = new object();
+        private static readonly object _lock = new object();
         private static System.Diagnostics.FileVersionInfo currentProcessFileVersionInfo = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileVersionInfo;
         private static string ProductName = String.IsNullOrEmpty(currentProcessFileVersionInfo.ProductName) ? currentProcessFileVersionInfo.FileDescription : currentProcessFileVersionInfo.ProductName;
         private static string ProductVersion = currentProcessFileVersionInfo.ProductVersion;
@@ -43,7 +43,7 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
 
         internal static void Log(string textToLog)
         {
-            lock (Utility._object)
+            lock (Utility._lock)
             {
                 using (StreamWriter w = File.AppendText(Path.GetTempPath() + "IGTelemetryLog.txt"))
                 {
@@ -61,7 +61,7 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
 
             try
             {
-                lock (Utility._object)
+                lock (Utility._lock)
                 using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Infragistics\Feedback"))
                 {
                     if (key != null)
@@ -101,7 +101,7 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
                     String product = "WPF";
                     String control = "DataTree Component for WPF - Design Assembly".Replace(" for WPF - Design Assembly", "");
 
-                    String byteArray = "{" +
+                    String json = "{" +
                         "\"Product\":" + "\"" + product + "\"" + "," +
                         "\"Control\":" + "\"" + control + "\"" + ", "  +
                         "\"Version\":" + "\"" + version.ToString() + "\"" + ", " +
@@ -111,16 +111,16 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
 
                     if (bLogging)
                     {
-                        Log(byteArray);
+                        Log(json);
                     }
 
-                    Byte[] encodedbyteArray = encoding.GetBytes(byteArray);
+                    Byte[] encodedJson = encoding.GetBytes(json);
 
-                    webRequest.ContentLength = encodedbyteArray.Length;
+                    webRequest.ContentLength = encodedJson.Length;
 
                     using (Stream requestStream = webRequest.GetRequestStream())
                     {
-                        requestStream.Write(encodedbyteArray, 0, encodedbyteArray.Length);
+                        requestStream.Write(encodedJson, 0, encodedJson.Length);
                     }
                     webRequest.GetResponse().Close();
                 }
