@@ -13,7 +13,7 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
         {
             ViewItem viewItem = item.View;
 
-            if (_loggedControls.Add(System.Tuple.Create<System.Type, int>(item.ItemType, (viewItem != null ? (viewItem.PlatformObject ?? viewItem) :(object)item).GetHashCode())))
+            if (_loggedControls.Add(System.Tuple.Create(item.ItemType, (viewItem != null ? (viewItem.PlatformObject ?? viewItem) : item).GetHashCode())))
             {
                 Utility.SendWebRequest(new RequestData(item.ItemType.Assembly, "Creating Control " + item.ItemType.Name));
             }

@@ -61,6 +61,7 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
 
             try
             {
+                RequestData requestData = (RequestData)stateInfo;
                 lock (Utility._lock)
                 using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Infragistics\Feedback"))
                 {
@@ -83,13 +84,12 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
                 }
                 if (bLogging)
                 {
-                    Log("Start: " + ((RequestData)stateInfo).Who.FullName);
+                    Log("Start: " + requestData.Who.FullName);
                 }
 
                 if (anonymousFeedback)
                 {
-                    Version version = ((RequestData)stateInfo).Who.GetName().Version;
-                    RequestData requestData = (RequestData)stateInfo;
+                    Version version = requestData.Who.GetName().Version;
 
                     HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create("http://telemetry.example/collect");
                     webRequest.ContentType = "application/json";
@@ -99,7 +99,7 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
                     ASCIIEncoding encoding = new ASCIIEncoding();
 
                     String product = "WPF";
-                    String control = "DataTree Component for WPF - Design Assembly".Replace(" for WPF - Design Assembly", "");
+                    String control = AssemblyRef.AssemblyDescriptionBase.Replace(" for WPF - Design Assembly", "");
 
                     String json = "{" +
                         "\"Product\":" + "\"" + product + "\"" + "," +
@@ -126,7 +126,7 @@ namespace Infragistics.Controls.Menus.XamDataTreeDesign
                 }
                 if (bLogging)
                 {
-                    Log("End: " + ((RequestData)stateInfo).Who.FullName);
+                    Log("End: " + requestData.Who.FullName);
                 }
             }
             catch (System.Exception ex)
